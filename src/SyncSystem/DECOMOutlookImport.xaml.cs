@@ -1,0 +1,226 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+using WSBSyncAPP;
+using WSBGlobal;
+using WSBSystem;
+using WSBKernel;
+using System.ComponentModel;
+
+namespace WSBSync
+{
+    /// <summary>
+    /// DECOMOutlookImport.xaml 的互動邏輯
+    /// </summary>
+    public partial class DECOMOutlookImport :  System.Windows.Controls.UserControl, DECom
+        
+    {
+        public event System.EventHandler   OnFinish = null;
+
+        public string OLEntryID = null;
+        public string OLStoreID = null;
+        public string OLFolderName = null;
+
+        bool                IsWorking       = false;
+        BackgroundWorker    bkWorkImport    = null;
+
+        public DECOMOutlookImport()
+        {
+            InitializeComponent();
+        }
+
+        public void OnStart()
+        {
+            IsWorking = true;
+
+            bkWorkImport = new BackgroundWorker();
+            bkWorkImport.WorkerReportsProgress = true;
+            bkWorkImport.WorkerSupportsCancellation = true;
+            bkWorkImport.DoWork += new DoWorkEventHandler(bkWorkImportDoWork);
+            bkWorkImport.ProgressChanged += new ProgressChangedEventHandler(bkWorkImportProgressChange);
+            bkWorkImport.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bkWorkImportCompleted);
+            bkWorkImport.RunWorkerAsync(this); 
+        }
+
+        private WSSystem GetSystem()
+        {
+            return WSSystem.GetSystem();
+        }
+
+        void bkWorkImportDoWork(object sender, DoWorkEventArgs e)
+        {
+            BackgroundWorker bw = sender as BackgroundWorker;
+            
+            WSAOutlookImp  Om   = new WSAOutlookImp();
+
+            if (Om.Init( ref this.OLStoreID , ref this.OLEntryID , ref this.OLFolderName ))
+            {
+                int nConCount = 0;
+
+                Om.GetContactCount(out nConCount);
+
+                if (0 == nConCount)
+                {
+                    GetSystem().ShowMessageBox("import target has no contact", MessageBoxButton.OK, null);
+                    
+                }
+                else
+                {
+                    int nFail = 0;
+                    bw.ReportProgress(0, nConCount);
+
+                    for (int i = 0; i < nConCount; i++)
+                    {
+                        if (true == bw.CancellationPending)
+                        {
+                            if( nFail > 0 )
+                            {
+                                GetSystem().ShowMessageBox( nFail.ToString() + "record import fail", MessageBoxButton.OK, null);
+                            }
+                            else
+                                GetSystem().ShowMessageBox("Import Abort", MessageBoxButton.OK, null);
+
+                            bw.ReportProgress(2, 0);
+
+                            e.Cancel = true;
+                            return;
+                        }
+
+                        string  szID   = null;
+                        DateTime tTime;
+
+                        if (Om.GetContactIDByIndex(i, out szID, out tTime))
+                        {
+                            WSCard rCard = new WSCard(CARD_USE_FOR.UF_SHORT, null, ((AppSetting)GetSystem().GetSyncSetting().OutlookSetting).CurrTargetLabel, CARD_STATUS.CS_EDIT, CARD_SIDE_TYPE.CST_FRONT, CARD_CREATE_TYPE.CT_IMPORT);
+
+                            Om.GetContactByCard(szID, ref rCard);
+
+                            if( false == GetSystem().AddCard(ref rCard) )
+                            {
+                                nFail ++;
+
+                            }
+
+                           bw.ReportProgress(1, i + 1);
+                        }
+
+                        
+                    }
+
+                    if (nFail > 0)
+                    {
+                        GetSystem().ShowMessageBox(nFail.ToString() + "record import fail", MessageBoxButton.OK, null);
+                    }
+                    else
+                        GetSystem().ShowMessageBox("Import Success", MessageBoxButton.OK, null);
+                }
+            }
+            else
+            {
+                GetSystem().ShowMessageBox("Outlook init fail", MessageBoxButton.OK, null);
+            }
+
+            Om = null;
+        }
+
+        void bkWorkImportProgressChange(object sender, ProgressChangedEventArgs e)
+        {
+            switch (e.ProgressPercentage)
+            { 
+              case 0:
+              {
+                  progCur.Minimum    = 0;
+                  progCur.Maximum    = (int)e.UserState;
+                  progCur.Visibility = Visibility.Visible;
+				   progCur.Value      = 0;
+				   laProg.Content     = "0" + "/" + ((int)e.UserState).ToString();
+                  break;
+              }
+
+              case 1:
+              {
+                progCur.Value          = (int)e.UserState;
+                laProg.Content         = progCur.Value.ToString() + "/" + ((int)progCur.Maximum).ToString();
+                break;            
+              }
+
+              case 2:
+              { 
+                break;              
+              }
+
+            }
+        }
+
+        void bkWorkImportCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            IsWorking = false;
+
+            if (e.Cancelled)
+            {
+               if (OnFinish != null)
+                   OnFinish(this, null);
+            }
+        }
+
+        
+        public void OnInit(XDataRangeItem rCur)
+        {
+            WSSystem.GetSystem().GetCurrProject().GetSettingValue("Sync.setting", "OLImport", "OLEntryID", out  OLEntryID);
+            WSSystem.GetSystem().GetCurrProject().GetSettingValue("Sync.setting", "OLImport", "OLStoreID", out  OLStoreID);
+            WSSystem.GetSystem().GetCurrProject().GetSettingValue("Sync.setting", "OLImport", "OLFolderName", out OLFolderName);
+
+            if (string.IsNullOrEmpty(this.OLFolderName))
+            {
+                this.laOutlookContant.Content = "Default Folder";
+            }
+            else
+            {
+               this.laOutlookContant.Content = this.OLFolderName;
+            }
+
+        }
+
+        public void Cancel(System.ComponentModel.CancelEventArgs e)
+        {
+            if( true == IsWorking)
+            {
+                e.Cancel       = true;
+                bkWorkImport.CancelAsync();
+            }
+
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+
+            WSAOutlookImp            Om = new WSAOutlookImp();
+            string                  szTargetEntryID = null;
+            string                  szTargetStoreID = null;
+            string                  szTargetFolderName = null;
+
+            if (Om.Init( ref szTargetStoreID , ref szTargetEntryID, ref szTargetFolderName ))
+            {
+                if (Om.SelectContactFolder(out szTargetEntryID, out szTargetStoreID, out szTargetFolderName))
+                {
+                    this.laOutlookContant.Content = szTargetFolderName;
+                    OLFolderName = szTargetFolderName;
+                    OLStoreID = szTargetStoreID;
+                    OLEntryID = szTargetEntryID;
+                }
+            }
+
+            Om = null;
+
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLImport", "OLEntryID", OLEntryID);
+            WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLImport", "OLStoreID", OLStoreID);
+            WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLImport", "OLFolderName", OLFolderName);
+
+        }
+    }
+}
