@@ -295,7 +295,7 @@ namespace WSBSync
                     mCount  = 0;
 
                     string szLabel = WCSpecCategory.ToSpecString(WCSpecCategory.GetRoot(CurrSel.nLabelID));
-                    GetSystem().GetDB().GetCardNumber(GetSystem().GetCurrProject().DBID, (int)CurrSel.nLabelID, szLabel, out mCount);
+                    GetSystem().GetDB().GetCardNumber(GetSystem().GetCurrProject().DBID, (int)CurrSel.nLabelID, szLabel, ref mCount);
 
                     m_guQueryID = new Guid();
                     WSSystem.GetSystem().GetDB().GetCard(WSSystem.GetSystem().GetCurrProject().DBID, myCondiction, ref m_guQueryID, GetQueryBack);

@@ -346,6 +346,7 @@ namespace WSBSync
                     {
                         grPimSel.Visibility = Visibility.Collapsed;
                         SelectAP = lbPim.SelectedItem as AppSetting;
+                        DefaultAP = SelectAP.AppID;
                         switch (CurrSupportFunc)
                         {
                             case SNSupportFunc.SYNC_Function_ExpFooter:
