@@ -31,12 +31,13 @@ namespace WSBSyncAPP
 			{
 				strAppID = item.AppWMC.strID;
 				dtWorldcardLastModifyTime = item.WorldcardWMC.dtLastModifyTime;
-				if( dtWorldcardLastModifyTime > m_Card[WCFieldID.WCF_LASTMODIFYTIME].ToDateTimeValue())
+				if( dtWorldcardLastModifyTime < m_Card[WCFieldID.WCF_LASTMODIFYTIME].ToDateTimeValue())
 				{
 					m_cas = Card_ACTION_STATUS.CAS_MODIFY;
 				}
 				else
 					m_cas =  Card_ACTION_STATUS.CAS_NOCHANGE;
+				item.WorldcardWMC.dtLastModifyTime = m_Card[WCFieldID.WCF_LASTMODIFYTIME].ToDateTimeValue();
 				return true;
 			}
 			else

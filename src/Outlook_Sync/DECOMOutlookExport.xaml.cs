@@ -205,6 +205,7 @@ namespace WSBSync
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            DECOMOutlookImport.ChooseFolder(laOutlookContant, ref OLEntryID, ref OLStoreID, ref OLFolderName);
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)

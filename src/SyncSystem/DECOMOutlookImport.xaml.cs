@@ -194,7 +194,11 @@ namespace WSBSync
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            ChooseFolder(laOutlookContant, ref OLEntryID, ref OLStoreID, ref OLFolderName);
+        }
 
+        internal static void ChooseFolder(Label laOutlookContant, ref string OLEntryID, ref string OLStoreID, ref string OLFolderName)
+        {
             WSAOutlookImp            Om = new WSAOutlookImp();
             string                  szTargetEntryID = null;
             string                  szTargetStoreID = null;
@@ -204,7 +208,7 @@ namespace WSBSync
             {
                 if (Om.SelectContactFolder(out szTargetEntryID, out szTargetStoreID, out szTargetFolderName))
                 {
-                    this.laOutlookContant.Content = szTargetFolderName;
+                    laOutlookContant.Content = szTargetFolderName;
                     OLFolderName = szTargetFolderName;
                     OLStoreID = szTargetStoreID;
                     OLEntryID = szTargetEntryID;

@@ -11,10 +11,8 @@ using System.IO;
 using System.Windows.Media.Animation;
 
 using WSBKernel;
-using MRLabel;
 using WSBSystem;
 using WCSQLDB;
-using PlugInLib;
 
 
 

@@ -12,11 +12,9 @@ using System.IO;
 using System.Windows.Media.Animation;
 
 using WSBKernel;
-using MRLabel;
 using WSBSystem;
 using System.ComponentModel;
 using WCSQLDB;
-using PlugInLib;
 
 
 namespace WSBSyncAPP

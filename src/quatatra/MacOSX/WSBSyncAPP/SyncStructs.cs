@@ -12,18 +12,6 @@ namespace WSBSyncAPP
         SA_ADD_WC = 8
     }
 
-    public enum PROGRESS_STATUS
-    {
-        PS_ZERO = 1,
-        PS_LOGIN = 2,
-        PS_LOGIN_FINISH = 3,
-        PS_LOGIN_FAIL = 4,
-        PS_READ_INIT = 5,
-        PS_READ_FINISH = 6,
-        PS_WRITE_INIT = 7,
-        PS_WRITE_FINISH = 8
-    }
-
     public enum Card_ACTION_STATUS
     {
         CAS_NOCHANGE = 0,

@@ -1,0 +1,12 @@
+namespace WSBSync
+{
+    /// <summary>
+    /// What an export worker reports: the number of cards, one more card done, or its end.
+    /// </summary>
+    public enum ProgressState
+    {
+        InitMaxProgress = 0,
+        PlusProgress,
+        Close
+    }
+}
