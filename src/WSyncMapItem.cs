@@ -93,7 +93,7 @@ namespace WSBSyncAPP
 			return false;
 		}
 
-		public bool UpdaetWC(ref WSAOutlookImp rAppInstance)
+		public bool UpdaetWC<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(AppCard != null && WCCard != null && WCCard.m_Card != null)
 			{
@@ -110,7 +110,7 @@ namespace WSBSyncAPP
 			}
 			return false;
 		}
-		public bool AddWC(ref WSAOutlookImp rAppInstance,WSBKernel.WCLabelID wcLabelID)
+		public bool AddWC<T>(ref T rAppInstance,WSBKernel.WCLabelID wcLabelID) where T : WSASyncInterface
 		{
 			if(AppCard != null)
 			{
@@ -131,7 +131,7 @@ namespace WSBSyncAPP
 			return false;
 		}
 
-		private bool SetFieldAllWCField(ref WSAOutlookImp rAppInstance,string strID,ref WSBKernel.WSCard rCard,bool bNewCard)
+		private bool SetFieldAllWCField<T>(ref T rAppInstance,string strID,ref WSBKernel.WSCard rCard,bool bNewCard) where T : WSASyncInterface
 		{
 			if(!rAppInstance.OpenContactByID(strID))
 				return false;
@@ -140,7 +140,7 @@ namespace WSBSyncAPP
 			return true;
 		}
 
-		public bool DeleteAPP(ref WSAOutlookImp rAppInstance)
+		public bool DeleteAPP<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(AppCard!=null)
 			{
@@ -150,7 +150,7 @@ namespace WSBSyncAPP
 		}
 
 
-		public bool UpdaetAP(ref WSAOutlookImp rAppInstance)
+		public bool UpdaetAP<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(AppCard != null &&WCCard!=null)
 			{
@@ -175,7 +175,7 @@ namespace WSBSyncAPP
 
 		}
 
-		public bool AddAP(ref WSAOutlookImp rAppInstance)
+		public bool AddAP<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(WCCard != null && WCCard.m_Card != null)
 			{
@@ -204,7 +204,7 @@ namespace WSBSyncAPP
 				return false;
 		}
 
-		private bool SetFieldAllAPField(ref WSAOutlookImp rAppInstance,string strID,ref DateTime daUpdateTime)
+		private bool SetFieldAllAPField<T>(ref T rAppInstance,string strID,ref DateTime daUpdateTime) where T : WSASyncInterface
 		{
 			if(WCCard.m_Card != null)
 			{

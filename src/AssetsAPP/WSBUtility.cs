@@ -7,7 +7,7 @@ using WSBSystem;
 using WCSQLDB; 
 namespace WSBSyncAPP
 {
-    public class WSAOutlookImp
+    public class WSAOutlookImp : WSASyncInterface
     {
         OfficeOL.Items m_Items = null;
         OfficeOL.MAPIFolder m_CurrFolder = null;
@@ -143,7 +143,7 @@ namespace WSBSyncAPP
                 strTempID = null;
                 if (m_CurrFolder != null)
                 {
-                    OfficeOL.ContactItem ct = m_CurrFolder.Items.Add(2);
+                    OfficeOL.ContactItem ct = (OfficeOL.ContactItem)m_CurrFolder.Items.Add(2);
                     ct.Save();
                     strTempID = ct.EntryID;
                     m_Created.Add(ct);

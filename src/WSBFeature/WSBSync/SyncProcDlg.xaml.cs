@@ -12,6 +12,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Media.Animation;
 using System.Threading;
 using System.ComponentModel;
+using WSBSyncAPP;
 
 namespace WSBSync
 {
@@ -401,7 +402,7 @@ namespace WSBSync
                 
                 switch(m_SyncMap[i].m_SynaAC)
                 {
-                    case Sync_Action.SA_ADD_AP:
+                    case WSBSyncAPP.Sync_Action.SA_ADD_AP:
                         bResult = m_SyncMap[i].AddAP(ref rGoogleInstance);
                         if (bResult == true)
                         {
@@ -414,7 +415,7 @@ namespace WSBSync
                             m_SyncMap.xlAddAp.nFail++;
                         }
                         break;
-                    case Sync_Action.SA_MODIFY_AP:
+                    case WSBSyncAPP.Sync_Action.SA_MODIFY_AP:
                         bResult = m_SyncMap[i].UpdaetAP(ref rGoogleInstance);
                         if (bResult == true)
                             m_SyncMap.xlModAp.nSuccess++;
@@ -424,7 +425,7 @@ namespace WSBSync
                         }
                         m_SyncMap[i].bSyncLinkExist = true;
                         break;
-                    case Sync_Action.SA_DELETE_AP:
+                    case WSBSyncAPP.Sync_Action.SA_DELETE_AP:
                         bResult = m_SyncMap[i].DeleteAPP(ref rGoogleInstance);
                         if (bResult == true)
                         {
@@ -437,7 +438,7 @@ namespace WSBSync
                             m_SyncMap[i].bSyncLinkExist = true;
                         }
                         break;
-                    case Sync_Action.SA_ADD_WC:
+                    case WSBSyncAPP.Sync_Action.SA_ADD_WC:
                         bResult = m_SyncMap[i].AddWC(ref rGoogleInstance, GetCurrAppSetting().CurrTargetLabel);
                         if (bResult == true)
                         {
@@ -450,7 +451,7 @@ namespace WSBSync
                             m_SyncMap.xlAddWC.nFail++;
                         }
                         break;
-                    case Sync_Action.SA_MODIFY_WC:
+                    case WSBSyncAPP.Sync_Action.SA_MODIFY_WC:
                         bResult = m_SyncMap[i].UpdaetWC(ref rGoogleInstance);
                         if (bResult == true)
                         {
@@ -462,7 +463,7 @@ namespace WSBSync
                         }
                         m_SyncMap[i].bSyncLinkExist = true;
                         break;
-                    case Sync_Action.SA_DELETE_WC:
+                    case WSBSyncAPP.Sync_Action.SA_DELETE_WC:
                         bResult = m_SyncMap[i].DeleteWC();
                         if (bResult == true)
                         {
@@ -475,7 +476,7 @@ namespace WSBSync
                             m_SyncMap.xlDelWC.nFail++;
                         } 
                         break;
-                    case Sync_Action.SA_NOCHANGE:
+                    case WSBSyncAPP.Sync_Action.SA_NOCHANGE:
                         m_SyncMap[i].bSyncLinkExist = true;
                         break;
                     default:
