@@ -304,6 +304,7 @@ namespace WSBSync
                         break;
                 }
             }
+            wcxfCard.m_Date.Add(Date);
 
             for (int i = 0; i < aCard.Date.Count; i++)
             {

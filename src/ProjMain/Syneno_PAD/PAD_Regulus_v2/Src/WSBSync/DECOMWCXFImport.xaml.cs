@@ -164,20 +164,20 @@ namespace WSBSync
             {
                 if (aCard.Organization.Count > i)
                 {
-                    if (aCard.Organization[i].Position == null || aCard.Organization[i].Position.Length == 0)
+                    if (aCard.Organization[i].Department == null || aCard.Organization[i].Department.Length == 0)
                     {
-                        aCard.Organization[i].Position = wcxfCard.m_DepartmentList[i];
+                        aCard.Organization[i].Department = wcxfCard.m_DepartmentList[i];
                     }
                     else
                     {
                         int nId = aCard.Organization.AddEmpty();
-                        aCard.Organization[nId].Position = wcxfCard.m_DepartmentList[i];
+                        aCard.Organization[nId].Department = wcxfCard.m_DepartmentList[i];
                     }
                 }
                 else
                 {
                     int nId = aCard.Organization.AddEmpty();
-                    aCard.Organization[nId].Position = wcxfCard.m_DepartmentList[i];
+                    aCard.Organization[nId].Department = wcxfCard.m_DepartmentList[i];
                 }
             }
             for (int i = 0; i < wcxfCard.m_Phone.Count; ++i)
@@ -342,7 +342,7 @@ namespace WSBSync
                 Sollano.W7S.PPWcxfNetLib.PPWcxf_Field_IM wcxfIM = wcxfCard.m_IM[i];
                 FitIMField(wcxfIM.m_Work, ref aCard);
                 FitIMField(wcxfIM.m_Home, ref aCard);
-                FitIMField(wcxfIM.m_Work, ref aCard);
+                FitIMField(wcxfIM.m_Other, ref aCard);
             }
             int nCountSkype = 0;
             foreach (string wcxfSkype in wcxfCard.m_SkypeList)
