@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Threading;
 using WSBSyncAPP;
 using WSBSystem;
 
@@ -44,6 +45,10 @@ namespace WSBSync
                 Shutdown(1);
                 return;
             }
+            // The pages save their choices on Unloaded, which is not raised once shutdown has begun:
+            // end the program only after the closed window's pages have unloaded.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
+            wnd.Closed += (s, a) => Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => Shutdown()));
             MainWindow = wnd;
             wnd.Show();
         }

@@ -141,7 +141,7 @@ namespace WSBSystem
                     if (AddCard(ref aCard, false, false))
                         cards.Add(aCard);
                 }
-                catch (IOException)
+                catch (Exception)
                 {
                 }
                 m_Event.Raise(this, new CardEventArgs(nRecogID, cards));
