@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using OfficeOL = Microsoft.Office.Interop.Outlook;
 using WSBKernel;
@@ -319,6 +320,9 @@ namespace WSBSyncAPP
                     ct.Anniversary = af.ToDateTimeValue();
                 }
 
+                foreach (OfficeOL.Attachment att in ct.Attachments.Cast<OfficeOL.Attachment>().ToList())
+                    if (att.DisplayName == "FrontSideCardImage" || att.DisplayName == "BackSideCardImage")
+                        att.Delete();
                 if (rCard.Front_Pic.Length > 0)
                 {
                     ct.Attachments.Add(rCard.Front_Pic, OfficeOL.OlAttachmentType.olByValue, 1000, "FrontSideCardImage");

@@ -172,6 +172,8 @@ namespace WSBSync
                 if (null != OnFinish)
                     OnFinish(this, null);
             }
+            else if (e.Error != null)
+                GetSystem().ShowMessageBox("Export Fail: " + e.Error.Message, MessageBoxButton.OK);
         }
 
         public void OnInit(XDataRangeItem rCur)

@@ -33,10 +33,18 @@ namespace Sollano.W7S.PPWcxfNetLib
             }
             XmlReader rdr = XmlReader.Create(strFile);
             m_Files[h] = rdr;
-            rdr.ReadToFollowing(ROOT);
-            m_CardCount = int.Parse(rdr.GetAttribute("CardCount"));
-            m_FormatVersion = int.Parse(rdr.GetAttribute("FormatVersion"));
-            m_Generator = rdr.GetAttribute("Generator");
+            try
+            {
+                rdr.ReadToFollowing(ROOT);
+                m_CardCount = int.Parse(rdr.GetAttribute("CardCount"));
+                m_FormatVersion = int.Parse(rdr.GetAttribute("FormatVersion"));
+                m_Generator = rdr.GetAttribute("Generator");
+            }
+            catch (Exception)
+            {
+                CloseWCXFFile(h);
+                throw;
+            }
             return h;
         }
 
@@ -69,7 +77,7 @@ namespace Sollano.W7S.PPWcxfNetLib
         public void CloseWCXFFile(IntPtr h)
         {
             XmlWriter wrt = m_Files[h] as XmlWriter;
-            if (wrt != null)
+            if (wrt != null && wrt.WriteState != WriteState.Error)
                 wrt.WriteEndElement();
             m_Files[h].Dispose();
             m_Files.Remove(h);

@@ -162,6 +162,8 @@ namespace WSBSync
                if (OnFinish != null)
                    OnFinish(this, null);
             }
+            else if (e.Error != null)
+                GetSystem().ShowMessageBox("Import Fail: " + e.Error.Message, MessageBoxButton.OK, null);
         }
 
         

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using WSBKernel;
 
 namespace WSBSystem
@@ -96,7 +99,27 @@ namespace WSBSystem
     public class DataExchangeUserSetting : AppSetting
     {
         public string ID { get; set; }
+        [JsonIgnore]
         public string Password { get; set; }
+
+        /// <summary>
+        /// The password as the file keeps it: encrypted for the current Windows user; one that user can't decrypt reads as none.
+        /// </summary>
+        public string ProtectedPassword
+        {
+            get { return Password == null ? null : Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(Password), null, DataProtectionScope.CurrentUser)); }
+            set
+            {
+                try
+                {
+                    Password = value == null ? null : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(value), null, DataProtectionScope.CurrentUser));
+                }
+                catch (CryptographicException)
+                {
+                    Password = null;
+                }
+            }
+        }
     }
 
     /// <summary>

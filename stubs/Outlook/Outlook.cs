@@ -174,8 +174,15 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class Attachment
     {
+        internal List<Attachment> m_List;
+
         public string Source { get; set; }
         public string DisplayName { get; set; }
+
+        public void Delete()
+        {
+            m_List.Remove(this);
+        }
     }
 
     public class ContactItem
@@ -262,6 +269,7 @@ namespace Microsoft.Office.Interop.Outlook
 
             public IEnumerator GetEnumerator()
             {
+                m_Item.AttachmentList.ForEach(a => a.m_List = m_Item.AttachmentList);
                 return m_Item.AttachmentList.GetEnumerator();
             }
         }

@@ -78,13 +78,16 @@ public class OutlookTests : DataFolderTest
         WSField birth = new WSField(WCFieldID.WCF_BIRTHDATE_DATE);
         birth.SetValue(new DateTime(1980, 5, 17));
         aCard.SetField(ref birth);
+        aCard.Front_Pic = "front.jpg";
 
         WSAOutlookImp imp = InitOutlook();
         string strID;
         Assert.True(imp.CreateContact(out strID));
         DateTime dtUpdate = new DateTime();
         Assert.True(imp.SetContactByCard(strID, aCard, ref dtUpdate));
+        Assert.True(InitOutlook().SetContactByCard(strID, aCard, ref dtUpdate));
         Assert.Equal(Contacts()[0].LastModificationTime, dtUpdate);
+        Assert.Equal("front.jpg", Assert.Single(Contacts()[0].AttachmentList).Source);
 
         WSCard back = new WSCard(CARD_USE_FOR.CUF_FOR_OUTLOOK);
         Assert.True(InitOutlook().GetContactByCard(strID, ref back));

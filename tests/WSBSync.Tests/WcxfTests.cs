@@ -56,4 +56,21 @@ public class WcxfTests
         reader.CloseWCXFFile(h);
         File.Delete(strFile);
     }
+
+    [Fact]
+    public void File_IsClosedWhenWritingACardOrReadingTheRootFails()
+    {
+        string strFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".wcxf");
+        PPWcxfClass writer = new PPWcxfClass();
+        System.IntPtr h = writer.OpenWCXFFile(strFile, 1u);
+        writer.WriteRootInfo(h);
+        PPWcxfRecord rec = new PPWcxfRecord { m_Note = "bell\u0007" };
+        Assert.ThrowsAny<System.Exception>(() => writer.WriteOneCard(h, ref rec));
+        writer.CloseWCXFFile(h);
+
+        File.WriteAllText(strFile, "<vcard/>");
+        Assert.ThrowsAny<System.Exception>(() => new PPWcxfClass().OpenWCXFFile(strFile, 0));
+        File.Open(strFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+        File.Delete(strFile);
+    }
 }

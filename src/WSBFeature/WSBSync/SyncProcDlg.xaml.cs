@@ -189,6 +189,14 @@ namespace WSBSync
 
         void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar1.BeginAnimation(ProgressBar.ValueProperty, null);
+                progressBar1.Visibility = Visibility.Hidden;
+                MessageBox.Show("Synchronize fail: " + e.Error.Message);
+                m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
+                TreateEvent();
+            }
             if (m_bWandExit == true) //close Dialog from wand request.
             {
                 this.Close();
@@ -540,6 +548,7 @@ namespace WSBSync
 
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            backgroundWorker1.CancelAsync();
             SaveSetting();
         }
 

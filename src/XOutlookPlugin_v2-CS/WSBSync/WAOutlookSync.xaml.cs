@@ -211,6 +211,14 @@ namespace WSBSyncAPP
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar1.BeginAnimation(ProgressBar.ValueProperty, null);
+                progressBar1.Visibility = Visibility.Hidden;
+                MessageBox.Show("Synchronize fail: " + e.Error.Message);
+                m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
+                TreateEvent();
+            }
             if(m_bWandExit)
                 this.Close();
         }
@@ -550,6 +558,7 @@ namespace WSBSyncAPP
 
         private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            backgroundWorker1.CancelAsync();
         }
 
         static WSBSystem.WSSystem GetSystem()

@@ -402,6 +402,8 @@ namespace WSBSync
 
         private bool ExportCardWCXF(bool bWithProgress = false)
         {
+            PPWcxfClass wcxfSDK = new PPWcxfClass();
+            IntPtr ptr = IntPtr.Zero;
             try
             {
                 if (bWithProgress)
@@ -412,8 +414,7 @@ namespace WSBSync
                     progExport.Visibility = System.Windows.Visibility.Visible;
                 }
 
-                PPWcxfClass wcxfSDK = new PPWcxfClass();
-                IntPtr ptr = wcxfSDK.OpenWCXFFile(m_OutputFile, 1u);
+                ptr = wcxfSDK.OpenWCXFFile(m_OutputFile, 1u);
 
                 wcxfSDK.m_CardCount = m_GetCard.Count;
                 wcxfSDK.m_FormatVersion = 104;
@@ -438,6 +439,8 @@ namespace WSBSync
             }
             catch (System.Exception ex)
             {
+                if (ptr != IntPtr.Zero)
+                    wcxfSDK.CloseWCXFFile(ptr);
                 return false;
             }
         }

@@ -24,12 +24,13 @@ namespace WSBSync
 
         public void OnStart()
         {
+            Sollano.W7S.PPWcxfNetLib.PPWcxfClass cClass = new Sollano.W7S.PPWcxfNetLib.PPWcxfClass();
+            IntPtr nWC = IntPtr.Zero;
             try
             {            
                 if (laPath.Content != null)
                 {                 
-                    Sollano.W7S.PPWcxfNetLib.PPWcxfClass cClass = new Sollano.W7S.PPWcxfNetLib.PPWcxfClass();
-                    IntPtr nWC = cClass.OpenWCXFFile(laPath.Content.ToString(), 0);
+                    nWC = cClass.OpenWCXFFile(laPath.Content.ToString(), 0);
                     Sollano.W7S.PPWcxfNetLib.PPWcxfRecord wcxfRec = new Sollano.W7S.PPWcxfNetLib.PPWcxfRecord();
                     progImport.Maximum = cClass.m_CardCount;
                     progImport.Minimum = 0;
@@ -57,6 +58,9 @@ namespace WSBSync
             }
             catch (Exception e)
             { 
+                if (nWC != IntPtr.Zero)
+                    cClass.CloseWCXFFile(nWC);
+                GetSystem().ShowMessageBox("Import Fail: " + e.Message, MessageBoxButton.OK);
             }
         }
         WSSystem GetSystem()
