@@ -72,7 +72,7 @@ namespace WSBKernel
             CreateType = nCreate;
         }
 
-        public WSField CorprationNum
+        public WSField CorporationNum
         {
             get { return Field(WCFieldID.WSFIELD1056); }
             set { SetField(ref value); }

@@ -81,7 +81,7 @@ namespace WSBKernel
             if (n >= 352 && n < 400) return "EMail";
             if (n >= 400 && n < 496) return "Web";
             if (n >= 768 && n < 800) return "UserDefine";
-            if (n == 1056) return "CorprationNum";
+            if (n == 1056) return "CorporationNum";
             if (n == 1072) return "Note";
             if (n == 8208) return "NickName";
             if (n >= 8320 && n < 8368) return "Date";

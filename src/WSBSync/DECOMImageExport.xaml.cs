@@ -199,13 +199,13 @@ namespace WSBSync
 
                     string FileName = card.FileName;
                     string OutName  = Folder + FileName;
-                    string InNames  = null;
+                    string InName  = null;
                     ulong  nRetry   = 1;
 
                     if (true == card.FrontSide)
-                       InNames = card.Card.Front_Pic;
+                       InName = card.Card.Front_Pic;
                     else
-                       InNames = card.Card.Back_Pic;
+                       InName = card.Card.Back_Pic;
                     
                     // check file exist avoid the same file name
                     while(true)
@@ -222,7 +222,7 @@ namespace WSBSync
 
                     try
                     {
-                        File.Copy(InNames, OutName);
+                        File.Copy(InName, OutName);
                         card.ExportedFileName = FileName;
                     }
                     catch (System.Exception ex)
@@ -331,7 +331,7 @@ namespace WSBSync
             {
                 EXportImageCard file = new EXportImageCard();
                 file.Seq        = m_Seq;
-                file.DNum       = nCountScale;
+                file.SeqDigits       = nCountScale;
                 file.FrontSide  = true;
                 file.Card       = rCard;
                 m_rCard.Add(file);
@@ -342,7 +342,7 @@ namespace WSBSync
             {
                 EXportImageCard file = new EXportImageCard();
                 file.FrontSide  = false;
-                file.DNum       = nCountScale;
+                file.SeqDigits       = nCountScale;
                 file.Seq        = m_Seq;
                 file.Card       = rCard;
                 m_rCard.Add(file);
@@ -378,7 +378,7 @@ namespace WSBSync
                     {
                         EXportImageCard file = new EXportImageCard();
                         file.Seq        = nSeq;
-                        file.DNum       = nCountScale;
+                        file.SeqDigits       = nCountScale;
                         file.FrontSide  = true;
                         file.Card       = card;
                         m_rCard.Add(file);
@@ -390,7 +390,7 @@ namespace WSBSync
                     {
                         EXportImageCard file = new EXportImageCard();
                         file.FrontSide  = false;
-                        file.DNum       = nCountScale;
+                        file.SeqDigits       = nCountScale;
                         file.Seq        = nSeq;
                         file.Card       = card;
                         m_rCard.Add(file);

@@ -32,7 +32,7 @@ namespace WSBSync
         {
             InitializeComponent();
 
-            OnQueryFinish += new EventHandler(DECOMWCXFExport_OnQueryFinish);
+            OnQueryFinish += new EventHandler(DECOMOutlookExport_OnQueryFinish);
         }
 
         public void OnStart()
@@ -55,7 +55,7 @@ namespace WSBSync
 			}
         }
 
-        public void DECOMWCXFExport_OnQueryFinish(object sender, EventArgs e)
+        public void DECOMOutlookExport_OnQueryFinish(object sender, EventArgs e)
         {
             SQLCommandState state = SQLCommandState.COMMAND_FAIL;
             try
@@ -94,15 +94,15 @@ namespace WSBSync
             bkWorkExport = new BackgroundWorker();
             bkWorkExport.WorkerReportsProgress = true;
             bkWorkExport.WorkerSupportsCancellation = true;
-            bkWorkExport.DoWork += new DoWorkEventHandler(bkWorkImportDoWork);
-            bkWorkExport.ProgressChanged += new ProgressChangedEventHandler(bkWorkImportProgressChange);
+            bkWorkExport.DoWork += new DoWorkEventHandler(bkWorkExportDoWork);
+            bkWorkExport.ProgressChanged += new ProgressChangedEventHandler(bkWorkExportProgressChange);
 
-            bkWorkExport.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bkWorkImportCompleted);
+            bkWorkExport.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bkWorkExportCompleted);
 
             bkWorkExport.RunWorkerAsync(this);
         }
 
-        private void bkWorkImportDoWork(object sender, DoWorkEventArgs e)
+        private void bkWorkExportDoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = sender as BackgroundWorker;
             if (m_GetCard.Count == 0)
@@ -149,7 +149,7 @@ namespace WSBSync
                 GetSystem().ShowMessageBox("Export Success", MessageBoxButton.OK);
         }
 
-        private void bkWorkImportProgressChange(object sender, ProgressChangedEventArgs e)
+        private void bkWorkExportProgressChange(object sender, ProgressChangedEventArgs e)
         {
             switch (e.ProgressPercentage)
             {
@@ -164,7 +164,7 @@ namespace WSBSync
             }
         }
 
-        private void bkWorkImportCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void bkWorkExportCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             IsWorking = false;
             if (e.Cancelled)
@@ -212,7 +212,7 @@ namespace WSBSync
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            OnQueryFinish -= new EventHandler(DECOMWCXFExport_OnQueryFinish);
+            OnQueryFinish -= new EventHandler(DECOMOutlookExport_OnQueryFinish);
             WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLExport", "OLEntryID", this.OLEntryID);
             WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLExport", "OLStoreID", this.OLStoreID);
             WSSystem.GetSystem().GetCurrProject().SetSettingValue("Sync.setting", "OLExport", "OLFolderName", this.OLFolderName);

@@ -52,13 +52,13 @@ namespace WSBSync
         {
             BackgroundWorker bw = sender as BackgroundWorker;
             
-            WSAOutlookImp  Om   = new WSAOutlookImp();
+            WSAOutlookImp  olImp   = new WSAOutlookImp();
 
-            if (Om.Init( ref this.OLStoreID , ref this.OLEntryID , ref this.OLFolderName ))
+            if (olImp.Init( ref this.OLStoreID , ref this.OLEntryID , ref this.OLFolderName ))
             {
                 int nConCount = 0;
 
-                Om.GetContactCount(out nConCount);
+                olImp.GetContactCount(out nConCount);
 
                 if (0 == nConCount)
                 {
@@ -90,11 +90,11 @@ namespace WSBSync
                         string  szID   = null;
                         DateTime tTime;
 
-                        if (Om.GetContactIDByIndex(i, out szID, out tTime))
+                        if (olImp.GetContactIDByIndex(i, out szID, out tTime))
                         {
                             WSCard rCard = new WSCard(CARD_USE_FOR.UF_SHORT, null, ((AppSetting)GetSystem().GetSyncSetting().OutlookSetting).CurrTargetLabel, CARD_STATUS.CS_EDIT, CARD_SIDE_TYPE.CST_FRONT, CARD_CREATE_TYPE.CT_IMPORT);
 
-                            Om.GetContactByCard(szID, ref rCard);
+                            olImp.GetContactByCard(szID, ref rCard);
 
                             if( false == GetSystem().AddCard(ref rCard) )
                             {
@@ -121,7 +121,7 @@ namespace WSBSync
                 GetSystem().ShowMessageBox("Outlook init fail", MessageBoxButton.OK, null);
             }
 
-            Om = null;
+            olImp = null;
         }
 
         void bkWorkImportProgressChange(object sender, ProgressChangedEventArgs e)
@@ -201,14 +201,14 @@ namespace WSBSync
 
         internal static void ChooseFolder(Label laOutlookContant, ref string OLEntryID, ref string OLStoreID, ref string OLFolderName)
         {
-            WSAOutlookImp            Om = new WSAOutlookImp();
+            WSAOutlookImp            olImp = new WSAOutlookImp();
             string                  szTargetEntryID = null;
             string                  szTargetStoreID = null;
             string                  szTargetFolderName = null;
 
-            if (Om.Init( ref szTargetStoreID , ref szTargetEntryID, ref szTargetFolderName ))
+            if (olImp.Init( ref szTargetStoreID , ref szTargetEntryID, ref szTargetFolderName ))
             {
-                if (Om.SelectContactFolder(out szTargetEntryID, out szTargetStoreID, out szTargetFolderName))
+                if (olImp.SelectContactFolder(out szTargetEntryID, out szTargetStoreID, out szTargetFolderName))
                 {
                     laOutlookContant.Content = szTargetFolderName;
                     OLFolderName = szTargetFolderName;
@@ -217,7 +217,7 @@ namespace WSBSync
                 }
             }
 
-            Om = null;
+            olImp = null;
 
         }
 

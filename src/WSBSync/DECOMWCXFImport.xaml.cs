@@ -421,17 +421,17 @@ namespace WSBSync
                 WSField wsField = new WSField(WCFieldCateID.WCFIELD_CATE_NICKNAME, i, wcxfCard.m_NickNameList[i]);
                 aCard.NickName.Add(wsField);
             }
-            bool bUnFild = false;
+            bool bUnfiled = false;
             aCard.CardStauts = CARD_STATUS.CARD_STATUS_VERIFIED;
             foreach (string strCate in wcxfCard.m_GroupList)
             {
-                if (CheckUnFiedCate(strCate))
+                if (CheckUnfiledCate(strCate))
                 {
-                    bUnFild = true;
+                    bUnfiled = true;
                 }
                 else
                 {
-                    if( CheckUnVertifyCate( strCate ) )
+                    if( CheckUnverifiedCate( strCate ) )
                         aCard.CardStauts = CARD_STATUS.CARD_STATUS_UNVERIFIED;
                     else
                     {
@@ -439,7 +439,7 @@ namespace WSBSync
                     }
                 }
             }
-            if (bUnFild)
+            if (bUnfiled)
                 aCard.Category.RemoveAll();
 
             if (wcxfCard.m_FrontImageSize > 0)
@@ -491,7 +491,7 @@ namespace WSBSync
             }
         }
 
-        bool CheckUnVertifyCate(string strCate)
+        bool CheckUnverifiedCate(string strCate)
         {
             string[] otherContactString = { "未校正聯絡人",
                         "未校正联系人",
@@ -510,9 +510,9 @@ namespace WSBSync
             }
             return false;
         }
-        bool CheckUnFiedCate(string strCate)
+        bool CheckUnfiledCate(string strCate)
         {
-            string[] UnfildString = {"Unfiled",
+            string[] UnfiledString = {"Unfiled",
                         "未分類",
                         "未分类",
                         "未分類",
@@ -523,9 +523,9 @@ namespace WSBSync
                         "Nicht gespeichert",
                         "Por preencher",
                         "Sin archivar"};
-            foreach (string otherfiedstr in UnfildString)
+            foreach (string otherfiledstr in UnfiledString)
             {
-                if (strCate.CompareTo(otherfiedstr) == 0)
+                if (strCate.CompareTo(otherfiledstr) == 0)
                     return true;
             }
 
@@ -591,10 +591,10 @@ namespace WSBSync
                 }
             }
         }
-        void FitIMField(List<Sollano.W7S.PPWcxfNetLib.PPWcxf_Field_IML3> nCurr, ref WSCard aCard)
+        void FitIMField(List<Sollano.W7S.PPWcxfNetLib.PPWcxf_Field_IML3> raIM, ref WSCard aCard)
         {
             int nCount = 0;
-            foreach (Sollano.W7S.PPWcxfNetLib.PPWcxf_Field_IML3 wcIM in nCurr)
+            foreach (Sollano.W7S.PPWcxfNetLib.PPWcxf_Field_IML3 wcIM in raIM)
             {
                 nCount = 0;
                 foreach (string strAIM in wcIM.m_AIM)

@@ -5,7 +5,7 @@ namespace WSBSync
 {
     public class EXportImageCard
     {
-        public int         DNum
+        public int         SeqDigits
         {
             get;  
             set;  
@@ -71,11 +71,11 @@ namespace WSBSync
 
                     if ((null != szName) && (szName.Length > 0))
                     {
-                        return Seq.ToString("d").PadLeft(DNum, '0') + @"F_" + szName + GetSeqWord(nIdx) +".jpg";
+                        return Seq.ToString("d").PadLeft(SeqDigits, '0') + @"F_" + szName + GetSeqWord(nIdx) +".jpg";
                     }
                     else
                     {
-                        return Seq.ToString("d").PadLeft(DNum, '0') + @"F_NoName" + GetSeqWord(nIdx) + ".jpg";
+                        return Seq.ToString("d").PadLeft(SeqDigits, '0') + @"F_NoName" + GetSeqWord(nIdx) + ".jpg";
                     }
                 }
                 else
@@ -90,11 +90,11 @@ namespace WSBSync
 
                     if ((null != szName) && (szName.Length > 0))
                     {
-                        return Seq.ToString("d").PadLeft(DNum, '0') + @"B_" + szName + GetSeqWord(nIdx)+ ".jpg";
+                        return Seq.ToString("d").PadLeft(SeqDigits, '0') + @"B_" + szName + GetSeqWord(nIdx)+ ".jpg";
                     }
                     else
                     {
-                        return Seq.ToString("d").PadLeft(DNum, '0') + @"B_NoName" + GetSeqWord(nIdx) + ".jpg";
+                        return Seq.ToString("d").PadLeft(SeqDigits, '0') + @"B_NoName" + GetSeqWord(nIdx) + ".jpg";
                     }
                 }
                 else

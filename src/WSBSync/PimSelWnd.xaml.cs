@@ -18,17 +18,17 @@ namespace WSBSync
             get { return m_Item; }
             set { m_Item = value; }
         }
-        WCLabelID m_L;
+        WCLabelID m_LabelID;
         public WCLabelID nLabelID
         {
             get
             {
-                return m_L;
+                return m_LabelID;
             }
 
             set
             {
-                m_L = value;
+                m_LabelID = value;
             }
         }
 
@@ -371,10 +371,10 @@ namespace WSBSync
                     break;
                 case UISelect.UI_IMP:
                     {
-                        DECom Xom = FindIMPVisible();
-                        if (Xom != null)
+                        DECom IMP = FindIMPVisible();
+                        if (IMP != null)
                         {
-                            Xom.OnStart();
+                            IMP.OnStart();
                             btnPrev.IsEnabled = false;
                             btnNext.IsEnabled = false;
                             
@@ -390,8 +390,8 @@ namespace WSBSync
             {
                 if (I.Visibility == Visibility.Visible)
                 {
-                    DECom Xom = I as DECom;
-                    return Xom;
+                    DECom IMP = I as DECom;
+                    return IMP;
                 }
             }
 
@@ -411,7 +411,7 @@ namespace WSBSync
                         int nC = GetSystem().GetProduct().GetAllContactLabel();
                         for (int i=0; i<nC; i++)
                         {
-                            WCLabelID LabelID = GetSystem().GetProduct().GetAllProuductByIdx(i);
+                            WCLabelID LabelID = GetSystem().GetProduct().GetAllProductByIdx(i);
 
                             if (SelectAP.IsSupportTargetLabel(LabelID))
                             {
@@ -535,9 +535,9 @@ namespace WSBSync
                                 }
                                 break;
                         }
-                        DECom IM = FindIMPVisible();
-                        if (IM != null)
-                          IM.OnInit(TargetDataRange);
+                        DECom IMP = FindIMPVisible();
+                        if (IMP != null)
+                          IMP.OnInit(TargetDataRange);
                     }
                     break;
 

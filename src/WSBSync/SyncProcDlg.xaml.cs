@@ -17,7 +17,7 @@ using WSBSyncAPP;
 namespace WSBSync
 {
     /// <summary>
-    /// wagooglesync.xaml 的互動邏輯
+    /// SyncProcDlg.xaml 的互動邏輯
     /// </summary>
     public partial class SyncProcDlg : Window
     {
@@ -104,7 +104,7 @@ namespace WSBSync
 
         }
 
-        void TreateEvent()
+        void TreatEvent()
         {
             switch (m_ps)
             {
@@ -175,7 +175,7 @@ namespace WSBSync
             switch ((int)e.UserState)
             {
                 case 1:
-                    TreateEvent();
+                    TreatEvent();
                     break;
                  case 2:
                     progressBar1.Value = e.ProgressPercentage;
@@ -195,7 +195,7 @@ namespace WSBSync
                 progressBar1.Visibility = Visibility.Hidden;
                 MessageBox.Show("Synchronize fail: " + e.Error.Message);
                 m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
-                TreateEvent();
+                TreatEvent();
             }
             if (m_bWandExit == true) //close Dialog from wand request.
             {
@@ -256,7 +256,7 @@ namespace WSBSync
                         case PROGRESS_STATUS.PS_READ_FINISH://once finish, it keep this status.
                             break;
                         case PROGRESS_STATUS.PS_WRITE_INIT:
-                            WirteProc(ref m_GoogleInstance, ref worker);
+                            WriteProc(ref m_GoogleInstance, ref worker);
                             WriteSyncMap();
 
                             m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
@@ -303,7 +303,7 @@ namespace WSBSync
             m_googleCards.LinkMap(ref m_SyncMap);
             m_WCCards.LinkMap(ref m_SyncMap);
             m_SyncMap.MapCards();
-            m_SyncMap.CaculateAMD();
+            m_SyncMap.CalculateAMD();
         }
 
         bool InitSyncMap()
@@ -330,7 +330,7 @@ namespace WSBSync
             return true;
         }
 
-        public void ReturCard(int nIdx)
+        public void ReturnCard(int nIdx)
         {
 
         }
@@ -397,7 +397,7 @@ namespace WSBSync
 
         }
 
-        void WirteProc(ref IGoogleContactInterface rGoogleInstance, ref BackgroundWorker worker)
+        void WriteProc(ref IGoogleContactInterface rGoogleInstance, ref BackgroundWorker worker)
         {
             bool bResult = false;
 
@@ -408,7 +408,7 @@ namespace WSBSync
 
                 m_SyncMap[i].bSyncLinkExist = false;               //disable sync link for safety, to add sync link just after success synced.   
                 
-                switch(m_SyncMap[i].m_SynaAC)
+                switch(m_SyncMap[i].m_SyncAction)
                 {
                     case WSBSyncAPP.Sync_Action.SA_ADD_AP:
                         bResult = m_SyncMap[i].AddAP(ref rGoogleInstance);
@@ -424,7 +424,7 @@ namespace WSBSync
                         }
                         break;
                     case WSBSyncAPP.Sync_Action.SA_MODIFY_AP:
-                        bResult = m_SyncMap[i].UpdaetAP(ref rGoogleInstance);
+                        bResult = m_SyncMap[i].UpdateAP(ref rGoogleInstance);
                         if (bResult == true)
                             m_SyncMap.xlModAp.nSuccess++;
                         else
@@ -460,7 +460,7 @@ namespace WSBSync
                         }
                         break;
                     case WSBSyncAPP.Sync_Action.SA_MODIFY_WC:
-                        bResult = m_SyncMap[i].UpdaetWC(ref rGoogleInstance);
+                        bResult = m_SyncMap[i].UpdateWC(ref rGoogleInstance);
                         if (bResult == true)
                         {
                             m_SyncMap.xlModWC.nSuccess++;
@@ -626,7 +626,7 @@ namespace WSBSync
 
             WSC.FrontRecogCharSet = WSBKernel.WRECOG_CharSet.RCS_CHARSET_932_JAPAN;
             WSC.BackRecogCharSet = WSBKernel.WRECOG_CharSet.RCS_CHARSET_949_KOREAN;
-            WSC.CorprationNum = new WSBKernel.WSField(WSBKernel.WCFieldID.WSFIELD1056, "ddd");
+            WSC.CorporationNum = new WSBKernel.WSField(WSBKernel.WCFieldID.WSFIELD1056, "ddd");
             WSC.UserDefine.SetFieldString(WSBKernel.WCFieldID.WSFIELD768, "hello");
             WSC.UserDefine.SetFieldString(WSBKernel.WCFieldID.WSFIELD784, "ccccc");
             WSC.UserDefine[0] = new WSBKernel.WSField(WSBKernel.WCFieldID.WSFIELD768, "33333");

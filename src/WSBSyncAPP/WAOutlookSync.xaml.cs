@@ -106,7 +106,7 @@ namespace WSBSyncAPP
 
         }
 
-        private void TreateEvent()
+        private void TreatEvent()
         {
             switch (m_ps)
             {
@@ -198,7 +198,7 @@ namespace WSBSyncAPP
             switch((int)e.UserState)
             {
                 case 1: //event
-                    TreateEvent();
+                    TreatEvent();
                     break;
                 case 2: //progress
                     progressBar1.Value = e.ProgressPercentage;
@@ -217,7 +217,7 @@ namespace WSBSyncAPP
                 progressBar1.Visibility = Visibility.Hidden;
                 MessageBox.Show("Synchronize fail: " + e.Error.Message);
                 m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
-                TreateEvent();
+                TreatEvent();
             }
             if(m_bWandExit)
                 this.Close();
@@ -279,7 +279,7 @@ namespace WSBSyncAPP
                     
 
                     case PROGRESS_STATUS.PS_WRITE_INIT:
-                        WirteProc(ref m_Imp, ref worker);
+                        WriteProc(ref m_Imp, ref worker);
                         WriteSyncMap();
 
                         m_ps = PROGRESS_STATUS.PS_WRITE_FINISH;
@@ -322,7 +322,7 @@ namespace WSBSyncAPP
             m_WCCards.LinkMap(ref m_SyncMap);
 
             m_SyncMap.MapCards();
-            m_SyncMap.CaculateAMD();
+            m_SyncMap.CalculateAMD();
 
         }
         
@@ -347,7 +347,7 @@ namespace WSBSyncAPP
             return true;
         }
 
-        public void ReturCard(int nIdx)
+        public void ReturnCard(int nIdx)
         {
         }
 
@@ -412,7 +412,7 @@ namespace WSBSyncAPP
             lbWCDelete.UpdateValue(m_SyncMap.xlDelWC);
         }
         
-        private void WirteProc(ref WSAOutlookImp rAppInstance, ref BackgroundWorker worker)
+        private void WriteProc(ref WSAOutlookImp rAppInstance, ref BackgroundWorker worker)
         {
             bool bSuccess = false;
             for (int i = 0; i < m_SyncMap.Count; i++)
@@ -423,7 +423,7 @@ namespace WSBSyncAPP
                 }
                 m_SyncMap[i].bSyncLinkExist = false;
 
-                switch (m_SyncMap[i].m_SynaAC)
+                switch (m_SyncMap[i].m_SyncAction)
                 {
                     case Sync_Action.SA_ADD_AP:
                         {
@@ -442,7 +442,7 @@ namespace WSBSyncAPP
                         }
                         break;
                     case Sync_Action.SA_MODIFY_AP:
-                        bSuccess = m_SyncMap[i].UpdaetAP(ref rAppInstance);
+                        bSuccess = m_SyncMap[i].UpdateAP(ref rAppInstance);
                         if (bSuccess)
                             m_SyncMap.xlModAp.nSuccess++;
                         else
@@ -481,7 +481,7 @@ namespace WSBSyncAPP
                         
                         break;
                     case Sync_Action.SA_MODIFY_WC:
-                        bSuccess = m_SyncMap[i].UpdaetWC(ref rAppInstance);
+                        bSuccess = m_SyncMap[i].UpdateWC(ref rAppInstance);
                         if (bSuccess)
                         {
                             m_SyncMap.xlModWC.nSuccess++;

@@ -232,11 +232,11 @@ namespace WSBSyncAPP
             }
         }
 
-        public void CaculateAMD()
+        public void CalculateAMD()
         {
             foreach (var rMap in m_rList)
             {
-                switch (rMap.m_SynaAC)
+                switch (rMap.m_SyncAction)
                 {
                     case Sync_Action.SA_DELETE_AP:
                         xlDelAp.nCount++;
@@ -271,17 +271,17 @@ namespace WSBSyncAPP
                             switch (rCard.CardActionStatusWC)
                             {
                                 case Card_ACTION_STATUS.CAS_DELETED:
-                                    rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                    rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                     break;
                                 case Card_ACTION_STATUS.CAS_MODIFY:
-                                    rCard.m_SynaAC = Sync_Action.SA_DELETE_WC;
+                                    rCard.m_SyncAction = Sync_Action.SA_DELETE_WC;
                                     break;
                                 case Card_ACTION_STATUS.CAS_NOCHANGE:
-                                    rCard.m_SynaAC = Sync_Action.SA_DELETE_WC;
+                                    rCard.m_SyncAction = Sync_Action.SA_DELETE_WC;
                                     break;
                                 case Card_ACTION_STATUS.CAS_NOCARD://do nothing
                                 default:
-                                    rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                    rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                     break;                                    
 
                             }
@@ -291,20 +291,20 @@ namespace WSBSyncAPP
                         switch (rCard.CardActionStatusWC)
                         {
                             case Card_ACTION_STATUS.CAS_DELETED:
-                                rCard.m_SynaAC = Sync_Action.SA_DELETE_AP;
+                                rCard.m_SyncAction = Sync_Action.SA_DELETE_AP;
                                 break;
                             case Card_ACTION_STATUS.CAS_MODIFY:
                                 if (rCard.WorldcardWMC.dtLastModifyTime > rCard.AppWMC.dtLastModifyTime)                                
-                                    rCard.m_SynaAC = Sync_Action.SA_MODIFY_AP;                               
+                                    rCard.m_SyncAction = Sync_Action.SA_MODIFY_AP;                               
                                 else
-                                    rCard.m_SynaAC = Sync_Action.SA_MODIFY_WC;
+                                    rCard.m_SyncAction = Sync_Action.SA_MODIFY_WC;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCHANGE:
-                                rCard.m_SynaAC = Sync_Action.SA_MODIFY_WC;
+                                rCard.m_SyncAction = Sync_Action.SA_MODIFY_WC;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCARD://do nothing
                             default:
-                                rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                 break;    
 
 
@@ -317,10 +317,10 @@ namespace WSBSyncAPP
                             case Card_ACTION_STATUS.CAS_NEW:
                             case Card_ACTION_STATUS.CAS_MODIFY:
                             case Card_ACTION_STATUS.CAS_DELETED:
-                                rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCARD:              
-                                rCard.m_SynaAC = Sync_Action.SA_ADD_WC;
+                                rCard.m_SyncAction = Sync_Action.SA_ADD_WC;
                                 break;    
                         }
                         break;
@@ -328,11 +328,11 @@ namespace WSBSyncAPP
                         switch (rCard.CardActionStatusWC)
                         {
                             case Card_ACTION_STATUS.CAS_NEW:
-                                rCard.m_SynaAC = Sync_Action.SA_ADD_AP;
+                                rCard.m_SyncAction = Sync_Action.SA_ADD_AP;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCARD:
                             default:
-                                rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                 break;
                         }
                         break;
@@ -340,17 +340,17 @@ namespace WSBSyncAPP
                         switch (rCard.CardActionStatusWC)
                         {
                             case Card_ACTION_STATUS.CAS_DELETED:
-                                rCard.m_SynaAC = Sync_Action.SA_DELETE_AP;
+                                rCard.m_SyncAction = Sync_Action.SA_DELETE_AP;
                                 break;
                             case Card_ACTION_STATUS.CAS_MODIFY:
-                                rCard.m_SynaAC = Sync_Action.SA_MODIFY_AP;
+                                rCard.m_SyncAction = Sync_Action.SA_MODIFY_AP;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCHANGE:
-                                rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                 break;
                             case Card_ACTION_STATUS.CAS_NOCARD:
                             default:
-                                rCard.m_SynaAC = Sync_Action.SA_NOCHANGE;
+                                rCard.m_SyncAction = Sync_Action.SA_NOCHANGE;
                                 break;
                         }
                         break;

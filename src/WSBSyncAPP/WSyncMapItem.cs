@@ -21,7 +21,7 @@ namespace WSBSyncAPP
 		/// 是否已经有同步关系存在
 		/// </summary>
 		public bool bSyncLinkExist = false;
-		public Sync_Action m_SynaAC;
+		public Sync_Action m_SyncAction;
 		#region 接口
 		/// <summary>
 		/// 同步关系初始化
@@ -31,7 +31,7 @@ namespace WSBSyncAPP
 			WorldcardWMC = new WSyncMapContact();
 			AppWMC = new WSyncMapContact();
 			
-			m_SynaAC = Sync_Action.SA_NOCHANGE;
+			m_SyncAction = Sync_Action.SA_NOCHANGE;
 		}
 
 		public void FromBase(WSyncMapItemBase aBaseItem)
@@ -93,7 +93,7 @@ namespace WSBSyncAPP
 			return false;
 		}
 
-		public bool UpdaetWC<T>(ref T rAppInstance) where T : WSASyncInterface
+		public bool UpdateWC<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(AppCard != null && WCCard != null && WCCard.m_Card != null)
 			{
@@ -150,7 +150,7 @@ namespace WSBSyncAPP
 		}
 
 
-		public bool UpdaetAP<T>(ref T rAppInstance) where T : WSASyncInterface
+		public bool UpdateAP<T>(ref T rAppInstance) where T : WSASyncInterface
 		{
 			if(AppCard != null &&WCCard!=null)
 			{

@@ -6,9 +6,9 @@ namespace WSBSyncAPP
 	public class XLabel : Label
 	{
 		private WSUpdateResult m_Result ;
-		public void UpdateValue(WSUpdateResult rResule)
+		public void UpdateValue(WSUpdateResult rResult)
 		{
-			m_Result = rResule;
+			m_Result = rResult;
 			UpdateContent();
 		}
 

@@ -237,7 +237,7 @@ namespace WSBSystem
             return s_Labels.Length;
         }
 
-        public WCLabelID GetAllProuductByIdx(int nIdx)
+        public WCLabelID GetAllProductByIdx(int nIdx)
         {
             return s_Labels[nIdx];
         }

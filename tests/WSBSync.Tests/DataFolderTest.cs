@@ -73,25 +73,25 @@ public abstract class DataFolderTest : IDisposable
         appCards.LinkMap(ref map);
         wcCards.LinkMap(ref map);
         map.MapCards();
-        map.CaculateAMD();
+        map.CalculateAMD();
         return map;
     }
 
     /// <summary>
-    /// Carries out each action of the map and writes the links that stand, as their WirteProc and WriteSyncMap do.
+    /// Carries out each action of the map and writes the links that stand, as their WriteProc and WriteSyncMap do.
     /// </summary>
     protected void WriteSync<T>(WSyncMap map, ref T rApp, AppSetting setting) where T : WSASyncInterface
     {
         for (int i = 0; i < map.Count; i++)
         {
             WSyncMapItem item = map[i];
-            switch (item.m_SynaAC)
+            switch (item.m_SyncAction)
             {
                 case Sync_Action.SA_ADD_AP:
                     Assert.True(item.bSyncLinkExist = item.AddAP(ref rApp));
                     break;
                 case Sync_Action.SA_MODIFY_AP:
-                    Assert.True(item.UpdaetAP(ref rApp));
+                    Assert.True(item.UpdateAP(ref rApp));
                     item.bSyncLinkExist = true;
                     break;
                 case Sync_Action.SA_DELETE_AP:
@@ -102,7 +102,7 @@ public abstract class DataFolderTest : IDisposable
                     Assert.True(item.bSyncLinkExist = item.AddWC(ref rApp, setting.CurrTargetLabel));
                     break;
                 case Sync_Action.SA_MODIFY_WC:
-                    Assert.True(item.UpdaetWC(ref rApp));
+                    Assert.True(item.UpdateWC(ref rApp));
                     item.bSyncLinkExist = true;
                     break;
                 case Sync_Action.SA_DELETE_WC:

@@ -51,7 +51,7 @@ public class KernelTests : DataFolderTest
     {
         WSCard aCard = new WSCard(CARD_USE_FOR.CUR_NAMECARD);
         aCard.Note = "note";
-        aCard.CorprationNum = new WSField(WCFieldID.WSFIELD1056, "123");
+        aCard.CorporationNum = new WSField(WCFieldID.WSFIELD1056, "123");
         Assert.Equal(0, aCard.Phone.Count + aCard.EMail.Count + aCard.Web.Count + aCard.Ims.Count + aCard.Address.Count
             + aCard.Date.Count + aCard.NickName.Count + aCard.UserDefine.Count);
         Assert.Equal("123", aCard.GetFieldString(WCFieldID.WSFIELD1056));

@@ -167,8 +167,8 @@ public class OutlookTests : DataFolderTest
         WSyncMapItem item = Item(nApp, nWC);
         map.Add(ref item);
         map.MapCards();
-        map.CaculateAMD();
-        Assert.Equal(nExpected, item.m_SynaAC);
+        map.CalculateAMD();
+        Assert.Equal(nExpected, item.m_SyncAction);
         Assert.Equal(nExpected != Sync_Action.SA_NOCHANGE, map.IsNeedAction());
     }
 
@@ -184,7 +184,7 @@ public class OutlookTests : DataFolderTest
         map.Add(ref cardNewer);
         map.Add(ref contactNewer);
         map.MapCards();
-        Assert.Equal(Sync_Action.SA_MODIFY_AP, cardNewer.m_SynaAC);
-        Assert.Equal(Sync_Action.SA_MODIFY_WC, contactNewer.m_SynaAC);
+        Assert.Equal(Sync_Action.SA_MODIFY_AP, cardNewer.m_SyncAction);
+        Assert.Equal(Sync_Action.SA_MODIFY_WC, contactNewer.m_SyncAction);
     }
 }

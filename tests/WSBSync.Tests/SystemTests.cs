@@ -70,7 +70,7 @@ public class SystemTests : DataFolderTest
         }
         Assert.Equal(new[] { "Microsoft Outlook", "Card Images", "WCXF File" }, imports);
         Assert.Equal(new[] { "Microsoft Outlook", "Card Images", "WCXF File", "Text File" }, exports);
-        Assert.True(group.OutlookSetting.IsSupportTargetLabel(Sys.GetProduct().GetAllProuductByIdx(0)));
+        Assert.True(group.OutlookSetting.IsSupportTargetLabel(Sys.GetProduct().GetAllProductByIdx(0)));
 
         Sys.GetCurrProject().SetSettingValue("Sync.setting", "LastSelectAP", SNSupportFunc.SYNC_Function_ExpFooter.ToString(), APPID.Internet.ToString());
         string strAP;
@@ -140,11 +140,11 @@ public class SystemTests : DataFolderTest
         WSCard unnamed = new WSCard(CARD_USE_FOR.CUR_NAMECARD);
         Assert.True(Sys.GetDB().AddCard(DBID, unnamed).Success);
 
-        EXportImageCard front = new EXportImageCard { Seq = 7, DNum = 3, FrontSide = true, Card = named };
+        EXportImageCard front = new EXportImageCard { Seq = 7, SeqDigits = 3, FrontSide = true, Card = named };
         Assert.Equal("007F_Ann Lee.jpg", front.FileName);
         Assert.Equal("007F_Ann Lee(2).jpg", front.GetFileNameAddSeq(2));
-        Assert.Equal("7B_Ann Lee.jpg", new EXportImageCard { Seq = 7, DNum = 0, FrontSide = false, Card = named }.FileName);
-        Assert.Equal("12B_NoName.jpg", new EXportImageCard { Seq = 12, DNum = 1, FrontSide = false, Card = unnamed }.FileName);
+        Assert.Equal("7B_Ann Lee.jpg", new EXportImageCard { Seq = 7, SeqDigits = 0, FrontSide = false, Card = named }.FileName);
+        Assert.Equal("12B_NoName.jpg", new EXportImageCard { Seq = 12, SeqDigits = 1, FrontSide = false, Card = unnamed }.FileName);
         Assert.Equal("", new EXportImageCard { Seq = 1, FrontSide = true }.FileName);
     }
 
@@ -159,7 +159,7 @@ public class SystemTests : DataFolderTest
         WSField addr = new WSField(WCFieldID.WSFIELD128);
         ((WXAddressObject)addr.GetBinInfo()).SetCountryKey(((WXAddressObject)addr.GetBinInfo()).GetCountryKeyCell(0).Key);
         sample.Address.Add(addr);
-        sample.CorprationNum = new WSField(WCFieldID.WSFIELD1056, "ddd");
+        sample.CorporationNum = new WSField(WCFieldID.WSFIELD1056, "ddd");
         sample.PackExtraInfo();
         WSField date = new WSField(WCFieldID.WSFIELD8320);
         date.SetValue(DateTime.Now);
