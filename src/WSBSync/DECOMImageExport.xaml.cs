@@ -331,7 +331,7 @@ namespace WSBSync
             {
                 EXportImageCard file = new EXportImageCard();
                 file.Seq        = m_Seq;
-                file.SeqDigits       = nCountScale;
+                file.SeqDigits  = nCountScale;
                 file.FrontSide  = true;
                 file.Card       = rCard;
                 m_rCard.Add(file);
@@ -342,7 +342,7 @@ namespace WSBSync
             {
                 EXportImageCard file = new EXportImageCard();
                 file.FrontSide  = false;
-                file.SeqDigits       = nCountScale;
+                file.SeqDigits  = nCountScale;
                 file.Seq        = m_Seq;
                 file.Card       = rCard;
                 m_rCard.Add(file);
@@ -367,40 +367,36 @@ namespace WSBSync
             int  nCountScale = Convert.ToInt32(Math.Ceiling(Math.Log10(Math.Max(nCount, 1))));
     
 
-            using (List<WSCard>.Enumerator enumrator = m_GetCard.GetEnumerator())
+            foreach (WSCard card in m_GetCard)
             {
-                while (enumrator.MoveNext())
+                bool FindOut = false;
+
+                if ((null != card.Front_Pic) && (card.Front_Pic.Length > 0))
                 {
-                    WSCard card = enumrator.Current;
-                    bool FindOut = false;
-
-                    if ((null != card.Front_Pic) && (card.Front_Pic.Length > 0))
-                    {
-                        EXportImageCard file = new EXportImageCard();
-                        file.Seq        = nSeq;
-                        file.SeqDigits       = nCountScale;
-                        file.FrontSide  = true;
-                        file.Card       = card;
-                        m_rCard.Add(file);
-                        FindOut = true;
-                        
-                    }
-
-                    if ((null != card.Back_Pic) && (card.Back_Pic.Length > 0))
-                    {
-                        EXportImageCard file = new EXportImageCard();
-                        file.FrontSide  = false;
-                        file.SeqDigits       = nCountScale;
-                        file.Seq        = nSeq;
-                        file.Card       = card;
-                        m_rCard.Add(file);
-                        FindOut = true;    
-                    }
-
-
-                    if (FindOut)
-                        nSeq = nSeq + 1;
+                    EXportImageCard file = new EXportImageCard();
+                    file.Seq        = nSeq;
+                    file.SeqDigits  = nCountScale;
+                    file.FrontSide  = true;
+                    file.Card       = card;
+                    m_rCard.Add(file);
+                    FindOut = true;
+                    
                 }
+
+                if ((null != card.Back_Pic) && (card.Back_Pic.Length > 0))
+                {
+                    EXportImageCard file = new EXportImageCard();
+                    file.FrontSide  = false;
+                    file.SeqDigits  = nCountScale;
+                    file.Seq        = nSeq;
+                    file.Card       = card;
+                    m_rCard.Add(file);
+                    FindOut = true;    
+                }
+
+
+                if (FindOut)
+                    nSeq = nSeq + 1;
             }
 
             if (null != OnInitReady)

@@ -92,8 +92,7 @@ namespace WSBSync
                 m_CurParam.FrontCharset = GetCurrRecogCharset();
                 m_CurParam.LabelID = GetSystem().GetGlobalObj().CardCollection.GetCurrentLabel();
                 m_CurParam.CateID = GetSystem().GetGlobalObj().CardCollection.GetCurrentAddCategoryID();
-                ulong recogId = WSSystem.GetSystem().AutoRecogCardtoDB(m_CurParam);
-                m_CurParam.RecogID = recogId;
+                m_CurParam.RecogID = WSSystem.GetSystem().AutoRecogCardtoDB(m_CurParam);
             }
         }
 

@@ -111,7 +111,7 @@ namespace WSBSync
 				return;
             }
             int nErrors = 0;
-            worker.ReportProgress(0, m_GetCard.Count);
+            worker.ReportProgress((int)ProgressState.InitMaxProgress, m_GetCard.Count);
             for (int i = 0; i < m_GetCard.Count; i++)
             {
                 if (worker.CancellationPending == true)

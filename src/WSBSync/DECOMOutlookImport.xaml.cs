@@ -52,7 +52,7 @@ namespace WSBSync
         {
             BackgroundWorker bw = sender as BackgroundWorker;
             
-            WSAOutlookImp  olImp   = new WSAOutlookImp();
+            WSAOutlookImp  olImp = new WSAOutlookImp();
 
             if (olImp.Init( ref this.OLStoreID , ref this.OLEntryID , ref this.OLFolderName ))
             {
@@ -68,7 +68,7 @@ namespace WSBSync
                 else
                 {
                     int nFail = 0;
-                    bw.ReportProgress(0, nConCount);
+                    bw.ReportProgress((int)ProgressState.InitMaxProgress, nConCount);
 
                     for (int i = 0; i < nConCount; i++)
                     {
@@ -81,7 +81,7 @@ namespace WSBSync
                             else
                                 GetSystem().ShowMessageBox("Import Abort", MessageBoxButton.OK, null);
 
-                            bw.ReportProgress(2, 0);
+                            bw.ReportProgress((int)ProgressState.Close, 0);
 
                             e.Cancel = true;
                             return;
@@ -92,7 +92,7 @@ namespace WSBSync
 
                         if (olImp.GetContactIDByIndex(i, out szID, out tTime))
                         {
-                            WSCard rCard = new WSCard(CARD_USE_FOR.UF_SHORT, null, ((AppSetting)GetSystem().GetSyncSetting().OutlookSetting).CurrTargetLabel, CARD_STATUS.CS_EDIT, CARD_SIDE_TYPE.CST_FRONT, CARD_CREATE_TYPE.CT_IMPORT);
+                            WSCard rCard = new WSCard(CARD_USE_FOR.UF_SHORT, null, GetSystem().GetSyncSetting().OutlookSetting.CurrTargetLabel, CARD_STATUS.CS_EDIT, CARD_SIDE_TYPE.CST_FRONT, CARD_CREATE_TYPE.CT_IMPORT);
 
                             olImp.GetContactByCard(szID, ref rCard);
 
@@ -102,7 +102,7 @@ namespace WSBSync
 
                             }
 
-                           bw.ReportProgress(1, i + 1);
+                           bw.ReportProgress((int)ProgressState.PlusProgress, i + 1);
                         }
 
                         
@@ -120,15 +120,13 @@ namespace WSBSync
             {
                 GetSystem().ShowMessageBox("Outlook init fail", MessageBoxButton.OK, null);
             }
-
-            olImp = null;
         }
 
         void bkWorkImportProgressChange(object sender, ProgressChangedEventArgs e)
         {
             switch (e.ProgressPercentage)
             { 
-              case 0:
+              case (int)ProgressState.InitMaxProgress:
               {
                   progCur.Minimum    = 0;
                   progCur.Maximum    = (int)e.UserState;
@@ -138,14 +136,14 @@ namespace WSBSync
                   break;
               }
 
-              case 1:
+              case (int)ProgressState.PlusProgress:
               {
                 progCur.Value          = (int)e.UserState;
                 laProg.Content         = progCur.Value.ToString() + "/" + ((int)progCur.Maximum).ToString();
                 break;            
               }
 
-              case 2:
+              case (int)ProgressState.Close:
               { 
                 break;              
               }
@@ -216,9 +214,6 @@ namespace WSBSync
                     OLEntryID = szTargetEntryID;
                 }
             }
-
-            olImp = null;
-
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)

@@ -261,7 +261,7 @@ namespace WSBSync
         public void OnInit(XDataRangeItem curDr)
         {
 			if(laPath.Content == null)
-				laPath.Content = laPath.Content = GetFullFileName(DefaultPath, ".txt");
+				laPath.Content = GetFullFileName(DefaultPath, ".txt");
 			m_CurDR = curDr;
         }
 

@@ -40,7 +40,7 @@ namespace WSBSync
                 {
                     chkOpenFolder.IsChecked = bool.Parse(str);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     chkOpenFolder.IsChecked = false;
                 }
@@ -308,7 +308,7 @@ namespace WSBSync
 
             for (int i = 0; i < aCard.Date.Count; i++)
             {
-                if ((int)aCard.Date[i].GetCateID() == (int)WCFieldCateID.DBIRTH)
+                if (aCard.Date[i].GetCateID() == WCFieldCateID.DBIRTH)
                 {
                     DateTimeToPPDate(aCard.Date[i].ToDateTimeValue(), ref wcxfCard.m_Birthday);
                     break;
@@ -330,7 +330,7 @@ namespace WSBSync
 
             for (int i = 0; i < aCard.NickName.Count; i++)
             {
-                wcxfCard.m_NickNameList.Add(aCard.NickName[i].ToString()); ;
+                wcxfCard.m_NickNameList.Add(aCard.NickName[i].ToString());
             }
 
             DateTimeToPPDate(aCard.CreateTime, ref wcxfCard.m_CreateTime);
@@ -380,7 +380,7 @@ namespace WSBSync
                     return true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -437,7 +437,7 @@ namespace WSBSync
                 wcxfSDK.CloseWCXFFile(ptr);
                 return true;
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 if (ptr != IntPtr.Zero)
                     wcxfSDK.CloseWCXFFile(ptr);
@@ -453,7 +453,7 @@ namespace WSBSync
             {
                 state = (SQLCommandState)sender;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return;
             }
@@ -592,7 +592,7 @@ namespace WSBSync
         {
             if (laPath.Content == null)
             {
-                laPath.Content = laPath.Content = GetFullFileName(DefaultPath, ".wcxf"); ;
+                laPath.Content = GetFullFileName(DefaultPath, ".wcxf");
             }
 
             m_CurDR = curDr;

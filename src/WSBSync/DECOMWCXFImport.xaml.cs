@@ -69,8 +69,7 @@ namespace WSBSync
         }
         public void OnInit(XDataRangeItem curDr)
         {
-            bool bRtn = PickFile();
-            if (!bRtn)
+            if (!PickFile())
             {
                 if (OnFinish != null)
                 {
@@ -453,7 +452,7 @@ namespace WSBSync
                         aCard.UpdateImage(byConverte, WSCard.CardImageType.CARD_FRONT_IMAGE);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
@@ -469,7 +468,7 @@ namespace WSBSync
                         aCard.UpdateImage(byConverte, WSCard.CardImageType.CARD_BACK_IMAGE);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
@@ -485,7 +484,7 @@ namespace WSBSync
                         aCard.UpdateImage(byConverte, WSCard.CardImageType.CARD_PHOTO_IMAGE);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }

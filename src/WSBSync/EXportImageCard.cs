@@ -52,8 +52,7 @@ namespace WSBSync
         {
             if (nIdx > 0)
             {
-                string szRetry = "(" + nIdx.ToString() + ")";
-                return szRetry;
+                return "(" + nIdx.ToString() + ")";
 
             }
 

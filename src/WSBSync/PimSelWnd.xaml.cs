@@ -292,8 +292,7 @@ namespace WSBSync
             {
                 try
                 {
-                    APPID AP = (APPID) Enum.Parse(typeof(APPID), sVal);
-                    DefaultAP = AP;
+                    DefaultAP = (APPID) Enum.Parse(typeof(APPID), sVal);
                     bDefaultSet = true;
                 }
                 catch (System.Exception )
@@ -390,8 +389,7 @@ namespace WSBSync
             {
                 if (I.Visibility == Visibility.Visible)
                 {
-                    DECom IMP = I as DECom;
-                    return IMP;
+                    return I as DECom;
                 }
             }
 

@@ -1,7 +1,7 @@
 namespace WSBSync
 {
     /// <summary>
-    /// What an export worker reports: the number of cards, one more card done, or its end.
+    /// What an import or export worker reports: the number of cards, one more card done, or its end.
     /// </summary>
     public enum ProgressState
     {

@@ -499,8 +499,8 @@ namespace WSBSync
             switch(m_ps)
             {
                 case PROGRESS_STATUS.PS_ZERO:
-                     stUser = textID.Text.ToString();
-                     stPassword = textPassword.Password.ToString();
+                     stUser = textID.Text;
+                     stPassword = textPassword.Password;
 
                      if ((stUser == null) || (stUser.Length == 0))
                      {

@@ -144,7 +144,7 @@ namespace WSBSyncAPP
                 strTempID = null;
                 if (m_CurrFolder != null)
                 {
-                    OfficeOL.ContactItem ct = (OfficeOL.ContactItem)m_CurrFolder.Items.Add(2);
+                    OfficeOL.ContactItem ct = (OfficeOL.ContactItem)m_CurrFolder.Items.Add(OfficeOL.OlItemType.olContactItem);
                     ct.Save();
                     strTempID = ct.EntryID;
                     m_Created.Add(ct);
@@ -477,7 +477,7 @@ namespace WSBSyncAPP
         }
         public void GetLastErrorCode(out ulong errorCodeID)
         {
-            errorCodeID = 0; ;
+            errorCodeID = 0;
         }
         #endregion
     }

@@ -27,7 +27,7 @@ namespace WSBSyncAPP
 		{
             if (item.WorldcardWMC.strID == null || m_Card.CardID == null)
                 return false;
-			if(item.WorldcardWMC.strID == m_Card.CardID.ToString())
+			if(item.WorldcardWMC.strID == m_Card.CardID)
 			{
 				strAppID = item.AppWMC.strID;
 				dtWorldcardLastModifyTime = item.WorldcardWMC.dtLastModifyTime;
