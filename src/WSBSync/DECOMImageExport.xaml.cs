@@ -71,7 +71,8 @@ namespace WSBSync
 
         void DECOMImageExport_OnQueryFinish(SQLCommandState state, WSCard rCard)
         {
-            AddCardToDisplay(rCard);
+            if (rCard != null)
+                AddCardToDisplay(rCard);
 
             if (state == SQLCommandState.SQL_FINISH)
             {
@@ -81,8 +82,11 @@ namespace WSBSync
             }
             else if (state == SQLCommandState.SQL_FAILED)
             {
-             
-
+                GetSystem().ShowMessageBox("Export fail", MessageBoxButton.OK);
+                if (OnFinish != null)
+                {
+                    OnFinish(this, null);
+                }
             }
             else if (state == SQLCommandState.SQL_SUSPEND)
             {
@@ -274,7 +278,8 @@ namespace WSBSync
         {
             if (m_guQueryID == CommandID)
             {
-                Dispatcher.BeginInvoke(OnQueryFinish, state, aCard);
+                if (OnQueryFinish != null)
+                    Dispatcher.BeginInvoke(OnQueryFinish, state, aCard);
             }
         }
 

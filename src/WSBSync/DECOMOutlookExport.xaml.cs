@@ -50,8 +50,9 @@ namespace WSBSync
                     GetSystem().ShowMessageBox("Fail to open outlook", MessageBoxButton.OK);
                 }
             }
-			catch (Exception )
+			catch (Exception ex)
             {
+                GetSystem().ShowMessageBox("Export Fail: " + ex.Message, MessageBoxButton.OK);
 			}
         }
 
@@ -74,6 +75,11 @@ namespace WSBSync
                     StartExport();
                     break;
                 case SQLCommandState.COMMAND_FAIL:
+                    GetSystem().ShowMessageBox("Export Fail", MessageBoxButton.OK);
+                    if (null != OnFinish)
+                    {
+                        OnFinish(this, null);
+                    }
                     break;
                 case SQLCommandState.COMMAND_PROCESS_OK:
                     break;
@@ -291,7 +297,8 @@ namespace WSBSync
                     case SQLCommandState.COMMAND_FAIL:
                     case SQLCommandState.COMMAND_PROCESS_OK:
                     case SQLCommandState.COMMAND_SUSPEND:
-                        this.Dispatcher.BeginInvoke(OnQueryFinish, state, null);
+                        if (OnQueryFinish != null)
+                            this.Dispatcher.BeginInvoke(OnQueryFinish, state, null);
                         break;
                 }
             }

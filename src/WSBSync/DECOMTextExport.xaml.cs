@@ -91,7 +91,7 @@ namespace WSBSync
                     progExport.Visibility = Visibility.Visible;
                 }
 
-                TextWriter tw = new StreamWriter(m_OutputFile);
+                using TextWriter tw = new StreamWriter(m_OutputFile);
                 foreach (WSCard aCard in m_GetCard)
                 {
                     tw.WriteLine(aCard.ToText());
@@ -105,7 +105,6 @@ namespace WSBSync
                 }
                 tw.Flush();
                 tw.Close();
-                tw = null;
                 return true;
             }
             catch (Exception ex)
@@ -128,7 +127,14 @@ namespace WSBSync
             }
 
             if (state == SQLCommandState.COMMAND_FAIL)
+            {
+                GetSystem().ShowMessageBox("Export fail", MessageBoxButton.OK);
+                if (null != OnFinish)
+                {
+                    OnFinish(this, null);
+                }
                 return;
+            }
 
             progExport.Value = progExport.Value + 1;
             switch (state)
@@ -169,7 +175,8 @@ namespace WSBSync
             {
                 m_GetCard.Add(aCard);
                 
-                this.Dispatcher.BeginInvoke(OnQueryFinish, state, null);
+                if (OnQueryFinish != null)
+                    this.Dispatcher.BeginInvoke(OnQueryFinish, state, null);
             }
         }
 

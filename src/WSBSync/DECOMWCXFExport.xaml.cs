@@ -367,10 +367,9 @@ namespace WSBSync
         {
             if (string.IsNullOrEmpty(strFilename))
                 return false;
-            BinaryReader reader;
             try
             {
-                reader = new BinaryReader(File.Open(strFilename, FileMode.Open));
+                using BinaryReader reader = new BinaryReader(File.Open(strFilename, FileMode.Open));
                 FileInfo fileInfo = new FileInfo(strFilename);
                 if (fileInfo.Length > 0)
                 {
@@ -491,6 +490,12 @@ namespace WSBSync
                         break;
                 }
             }
+            else
+            {
+                GetSystem().ShowMessageBox("Export Fail", System.Windows.MessageBoxButton.OK);
+                if (OnFinish != null)
+                    OnFinish(this, null);
+            }
         }
 
         private void GetQueryBack(Guid CommandID, ref WSCard aCard, SQLCommandState state)
@@ -504,7 +509,8 @@ namespace WSBSync
                     case SQLCommandState.STATUS_QUERY_PROCESSING:
                     case SQLCommandState.STATUS_QUERY_INITIAL:
                     case SQLCommandState.STATUS_COMMAND_SUSPEND:
-                        this.Dispatcher.BeginInvoke(this.OnQueryFinish, new object[] { state, null });
+                        if (this.OnQueryFinish != null)
+                            this.Dispatcher.BeginInvoke(this.OnQueryFinish, new object[] { state, null });
                         break;
                 }
             }

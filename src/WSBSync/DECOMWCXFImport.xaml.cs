@@ -454,6 +454,7 @@ namespace WSBSync
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
@@ -470,6 +471,7 @@ namespace WSBSync
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
 
@@ -486,6 +488,7 @@ namespace WSBSync
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }

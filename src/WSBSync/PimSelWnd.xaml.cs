@@ -332,6 +332,8 @@ namespace WSBSync
                             }
                         }
                     }
+                    if (lbPim.SelectedItem == null && lbPim.Items.Count > 0)
+                        lbPim.SelectedIndex = 0;
                 }
              
             }
@@ -405,6 +407,7 @@ namespace WSBSync
                     {
                         lbSource.Items.Clear();
                         grDataRange.Visibility = Visibility.Visible;
+                        XDataRangeItem ChosenDataRange = TargetDataRange;
 
                         int nC = GetSystem().GetProduct().GetAllContactLabel();
                         for (int i=0; i<nC; i++)
@@ -448,7 +451,7 @@ namespace WSBSync
                             XDataRangeItem NewItem = new XDataRangeItem();
                             NewItem.ItemID = UI_DataRange.UIDR_Selected;
                             lbSource.Items.Add(NewItem);
-                            if (DefaultDataRange == UI_DataRange.UIDR_Selected)
+                            if (ChosenDataRange == null && DefaultDataRange == UI_DataRange.UIDR_Selected)
                             {
                                 TargetDataRange = NewItem;
                             }

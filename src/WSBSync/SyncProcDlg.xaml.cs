@@ -678,7 +678,8 @@ namespace WSBSync
 
             bool bmerge=WSC.MergeCard(new_WC);
             WSBKernel.WSCard new_WC2 = Clone(WSC);
-            new_WC2.Category[0].ID = WCSQLDB.WCSpecCategory.ToSpecString(WSBKernel.WCSpecCate.SEARCHDB);
+            if (new_WC2 != null)
+                new_WC2.Category[0].ID = WCSQLDB.WCSpecCategory.ToSpecString(WSBKernel.WCSpecCate.SEARCHDB);
             GetSystem().GetEvent().NotifyCardInserted(this, WSC);
         }
 
