@@ -267,10 +267,11 @@ namespace WSBSyncAPP
                     {
                         if( InitSyncProc(ref worker) )
                         {
-
+                            m_ps = PROGRESS_STATUS.PS_READ_FINISH;
                         }
+                        else
+                            m_ps = PROGRESS_STATUS.PS_LOGIN_FAIL;
 
-                        m_ps = PROGRESS_STATUS.PS_READ_FINISH;
                         worker.ReportProgress(0, 1);
                         break;
                     }

@@ -53,6 +53,10 @@ namespace WSBSyncAPP
 
         public void UnInit()
         {
+            m_Created.Clear();
+            m_Items = null;
+            m_CurrFolder = null;
+            m_OutlookApp = null;
         }
 
         public bool SelectContactFolder(out string strEntryID, out string strStoreID, out string strContactName)
@@ -335,7 +339,7 @@ namespace WSBSyncAPP
                 daUpdateTime = ct.LastModificationTime;
                 ct.Close(OfficeOL.OlInspectorClose.olSave);
             }
-            return true;
+            return ct != null;
         }
         public bool GetContactByCard(string strID, ref WSBKernel.WSCard rCard)
         {
@@ -445,7 +449,7 @@ namespace WSBSyncAPP
                     string[] cate = ct.Categories.Split(new char[] { ',' });
                     foreach ( string ss in cate )
                     {
-                        rCard.Category.AddCate(null, ss);
+                        rCard.Category.AddCate(null, ss.Trim());
                     }
                 }
 
@@ -473,7 +477,7 @@ namespace WSBSyncAPP
                 }
 
             }
-            return true;
+            return ct != null;
         }
         public void GetLastErrorCode(out ulong errorCodeID)
         {

@@ -168,7 +168,7 @@ namespace WSBSyncAPP
             {
                 m_rList.Clear();
                 XmlSerializer xz = new XmlSerializer(typeof(List<WSyncMapItemBase>));
-                StreamReader rdr = new StreamReader(strFileName);
+                using StreamReader rdr = new StreamReader(strFileName);
                 List<WSyncMapItemBase> readObj = (List<WSyncMapItemBase>)xz.Deserialize(rdr);
                 rdr.Close();
 
@@ -205,7 +205,7 @@ namespace WSBSyncAPP
                 }
 
                 XmlSerializer xz = new XmlSerializer(typeof(List<WSyncMapItemBase>));
-                StreamWriter wrt = new StreamWriter(strFileName);
+                using StreamWriter wrt = new StreamWriter(strFileName);
                 xz.Serialize(wrt, wmiList);
                 wrt.Close();
                 return true;

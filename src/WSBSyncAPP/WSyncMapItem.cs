@@ -135,7 +135,8 @@ namespace WSBSyncAPP
 		{
 			if(!rAppInstance.OpenContactByID(strID))
 				return false;
-            rAppInstance.GetContactByCard(strID, ref rCard);
+            if(!rAppInstance.GetContactByCard(strID, ref rCard))
+				return false;
 			
 			return true;
 		}
@@ -195,7 +196,10 @@ namespace WSBSyncAPP
 						return true;
 					}
 					else
+					{
+						rAppInstance.DeleteContact(strId);
 						return false;
+					}
 				}
 				else
 					return false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.Office.Interop.Outlook;
 using WSBKernel;
 using WSBSyncAPP;
@@ -100,6 +101,59 @@ public class OutlookTests : DataFolderTest
         Assert.Equal(new[] { "Clients", "Friends" }, new[] { back.Category[0].Name, back.Category[1].Name });
         Assert.Equal(new DateTime(1980, 5, 17), back.GetField(WCFieldID.WCF_BIRTHDATE_DATE).ToDateTimeValue());
         Assert.Equal("Outlook.json", Setting.OLStoreID);
+    }
+
+    [Fact]
+    public void ContactGoneBeforeTheWrite_IsNeitherSetNorCopiedIntoACard()
+    {
+        string strID = AddContact("Xena").EntryID;
+        WSAOutlookImp imp = InitOutlook();
+        Assert.True(imp.DeleteContact(strID));
+        DateTime dtUpdate = new DateTime();
+        Assert.False(imp.SetContactByCard(strID, NewCard("Ann", "Lee"), ref dtUpdate));
+        WSyncMapItem item = new WSyncMapItem { AppCard = new WSyncAPPCard { strAppID = strID } };
+        item.AppWMC.strID = strID;
+        Assert.False(item.AddWC(ref imp, Setting.CurrTargetLabel));
+        Assert.Empty(CardsOfLabel());
+    }
+
+    [Fact]
+    public void ContactCategories_SeparatedByCommaAndSpace_ReadAsTheirNames()
+    {
+        ContactItem ct = AddContact("Xena");
+        ct.Categories = "Clients, Friends";
+        ct.Save();
+        WSCard back = new WSCard(CARD_USE_FOR.CUF_FOR_OUTLOOK);
+        Assert.True(InitOutlook().GetContactByCard(ct.EntryID, ref back));
+        Assert.Equal(new[] { "Clients", "Friends" }, new[] { back.Category[0].Name, back.Category[1].Name });
+    }
+
+    class AppThatCantFillContacts : WSASyncInterface
+    {
+        public List<string> Contacts = new List<string>();
+        public bool OpenContactByID(string strID) { return true; }
+        public bool GetContactByCard(string strID, ref WSCard rCard) { return false; }
+        public bool CreateContact(out string strTempID) { Contacts.Add(strTempID = "new"); return true; }
+        public bool SetContactByCard(string strID, WSCard rCard, ref DateTime daUpdateTime) { return false; }
+        public bool DeleteContact(string strID) { return Contacts.Remove(strID); }
+    }
+
+    [Fact]
+    public void ContactThatCantBeFilled_IsRemovedAgain()
+    {
+        WSyncMapItem item = new WSyncMapItem { WCCard = new WSyncCard(NewCard("Ann", "Lee")) };
+        AppThatCantFillContacts app = new AppThatCantFillContacts();
+        Assert.False(item.AddAP(ref app));
+        Assert.Empty(app.Contacts);
+    }
+
+    [Fact]
+    public void MalformedMapFile_IsNotLoaded_AndIsLeftClosed()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(Setting.SyncMapFile));
+        File.WriteAllText(Setting.SyncMapFile, "no map");
+        Assert.False(new WSyncMap().LoadFromFile(Setting.SyncMapFile));
+        File.Open(Setting.SyncMapFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
     }
 
     [Fact]
